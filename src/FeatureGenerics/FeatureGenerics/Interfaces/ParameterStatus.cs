@@ -1,0 +1,4 @@
+namespace FeatureGenerics.ViewModel
+{
+    public enum ParameterStatus { Unknown, Valid, Invalid };
+}
