@@ -122,7 +122,7 @@ namespace FeatureGenerics.DataHandler
                     this,
                     new ResultEventArgs(
                         FeatureId, 
-                        Success.Unsuccessful, 
+                        Success.Failure, 
                         message, 
                         CommunicationAction.Write, 
                         tempTitle));

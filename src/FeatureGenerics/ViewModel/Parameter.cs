@@ -223,6 +223,14 @@ namespace FeatureGenerics.ViewModel
             return new Parameter<T>(this);
         }
 
+        public override bool Equals(Parameter other)
+        {
+            return other is Parameter<T> otherParameter
+                && Equals(Value, otherParameter.Value)
+                && Equals(Min, otherParameter.Min)
+                && Equals(Max, otherParameter.Max);
+        }
+
         public override string ToString()
         {
             return Value.ToString();

@@ -19,7 +19,10 @@ namespace FeatureGenerics.ViewModel
       Status,
       StatusMessage,
       Parameters,
-      Any
+      Any,
+      PossibleSelectItems,
+      Minimum = Min,
+      Maximum = Max
     }
   }
 }

@@ -1,4 +1,4 @@
 namespace FeatureGenerics.ViewModel
 {
-    public enum ParameterStatus { Unknown, Valid, Invalid };
+    public enum ParameterStatus { Unknown, Valid, Invalid, Ok = Valid, Error = Invalid, Warning };
 }

@@ -1,0 +1,69 @@
+namespace FeatureGenerics.Tests
+{
+    using System.Collections;
+    using System.IO;
+    using System.IO.Compression;
+    using System.Linq;
+    using System.Text;
+
+    using Xunit;
+
+    public class InflaterTests
+    {
+        private static byte[] Inflate(byte[] compressed)
+        {
+            var output = new MemoryStream();
+            Inflater.Decompress(new MemoryStream(compressed), output);
+            return output.ToArray();
+        }
+
+        /// <summary>
+        /// Deflates <paramref name="data" /> into one standard block of <paramref name="standardType" />
+        /// and rewrites its header to Genzip's: the final bit, then a 3-bit <paramref name="genzipType" />.
+        /// </summary>
+        private static byte[] GenzipBlock(byte[] data, CompressionLevel level, int standardType, int genzipType)
+        {
+            var deflated = new MemoryStream();
+            using (var deflate = new DeflateStream(deflated, level))
+            {
+                deflate.Write(data, 0, data.Length);
+            }
+
+            var bits = new BitArray(deflated.ToArray()).Cast<bool>().ToList();
+            Assert.True(bits[0]);
+            Assert.Equal(standardType, (bits[1] ? 1 : 0) | (bits[2] ? 2 : 0));
+            bits.RemoveRange(1, 2);
+            bits.InsertRange(1, new[] { (genzipType & 1) > 0, (genzipType & 2) > 0, (genzipType & 4) > 0 });
+
+            var bytes = new byte[(bits.Count + 7) / 8];
+            new BitArray(bits.ToArray()).CopyTo(bytes, 0);
+            return bytes;
+        }
+
+        [Fact]
+        public void StoredBlock()
+        {
+            var data = Encoding.ASCII.GetBytes("stored bytes");
+            var length = data.Length ^ 52856;
+            var block = new byte[] { 1 | (4 << 1), (byte)length, (byte)(length >> 8) }.Concat(data).ToArray();
+
+            Assert.Equal(data, Inflate(block));
+        }
+
+        [Fact]
+        public void FixedCodeBlock()
+        {
+            var data = Encoding.ASCII.GetBytes("hello hello hello hello");
+
+            Assert.Equal(data, Inflate(GenzipBlock(data, CompressionLevel.Optimal, 1, 5)));
+        }
+
+        [Fact]
+        public void DynamicCodeBlock()
+        {
+            var data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Range(0, 200).Select(i => "the quick brown fox " + (i % 7))));
+
+            Assert.Equal(data, Inflate(GenzipBlock(data, CompressionLevel.SmallestSize, 2, 3)));
+        }
+    }
+}
