@@ -17,6 +17,19 @@ namespace FeatureGenerics.ViewModel
         public event EventHandler ViewModelReplaced;
         public event PropertyChangedEventHandler PropertyChanged;
 
+        protected FeatureViewModel(string featureId, int featureVersion, string readableName, int? featureIdExtension = null)
+        {
+            FeatureId = featureId;
+            FeatureVersion = featureVersion;
+            ReadableName = readableName;
+            FeatureIdExtension = featureIdExtension;
+            _validator = new ViewModelValidator();
+            _compareEnable = true;
+            _compareConfiguration = true;
+            FireEvents = true;
+            InitializeParameterDictionary();
+        }
+
         public virtual bool FeatureEnabled
         {
             get
