@@ -33,6 +33,13 @@ namespace FeatureGenerics.Scripts
 
         public Dictionary<string, DataTable> FeatureData { get; }
 
+        protected FeatureScript(ICommunicationManager commMan)
+        {
+            _commMan = commMan;
+            FeatureData = new Dictionary<string, DataTable>();
+            _actionQueue.SubQueueBecameEmpty += Event_OnSubQueueBecameEmpty;
+        }
+
         /// <summary>
         ///     The common data exchange for all devices.
         /// </summary>

@@ -9,7 +9,7 @@ namespace FeatureGenerics.Tests
 
     public class FeatureViewModelTests
     {
-        private class DimmingViewModel : FeatureViewModel
+        internal class DimmingViewModel : FeatureViewModel
         {
             public DimmingViewModel(string readableName = "Dimming {0}", int? featureIdExtension = 2)
                 : base("Dimming", 3, readableName, featureIdExtension)
