@@ -9,7 +9,8 @@ namespace FeatureGenerics.Tests
 
     using CommLayerInterface;
 
-    using FeatureGenerics.DataHandler;
+    using Example;
+
     using FeatureGenerics.Scripts;
 
     using NetworkLayout;
@@ -68,18 +69,6 @@ namespace FeatureGenerics.Tests
                     featureName,
                     ReadWriteStatus.Read,
                     node);
-            }
-        }
-
-        private class DeviceHandler : FeatureDataHandlerBase
-        {
-            public DeviceHandler()
-                : base(new FeatureViewModelTests.DimmingViewModel(), null)
-            {
-            }
-
-            public override void HandleFeatureDataReceived(string featureName)
-            {
             }
         }
 
@@ -142,7 +131,8 @@ namespace FeatureGenerics.Tests
         [Fact]
         public void TheDataHandlerHandsOnTheScriptsEventsAndErrors()
         {
-            var handler = new DeviceHandler();
+            var plugin = new DimmingPlugin();
+            var handler = plugin.GetDataHandler(plugin.GetViewModel(1));
             handler.FeatureDataReceived += (sender, e) => this._events.Add($"handler {e.FeatureName} received {e.Result}");
             var errors = new List<ResultEventArgs>();
             handler.ErrorMessage += (sender, e) => errors.Add(e);

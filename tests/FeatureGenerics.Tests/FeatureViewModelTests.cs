@@ -3,56 +3,21 @@ namespace FeatureGenerics.Tests
     using System.Collections.Generic;
     using System.Linq;
 
-    using FeatureGenerics.ViewModel;
+    using Example;
 
     using Xunit;
 
     public class FeatureViewModelTests
     {
-        internal class DimmingViewModel : FeatureViewModel
+        private static DimmingViewModel Dimming(bool hasEnabled = false)
         {
-            public DimmingViewModel(string readableName = "Dimming {0}", int? featureIdExtension = 2)
-                : base("Dimming", 3, readableName, featureIdExtension)
-            {
-                // The model's own rule: the level never stays below the minimum level.
-                CorrectModelDelegate = model =>
-                {
-                    var dimming = (DimmingViewModel)model;
-                    if (dimming.Level.Value < dimming.MinLevel.Value)
-                        dimming.Level.Value = dimming.MinLevel.Value;
-                };
-            }
-
-            public Parameter<int> Level => (Parameter<int>)Parameters["Level"];
-
-            public Parameter<int> MinLevel => (Parameter<int>)Parameters["MinLevel"];
-
-            public override object Clone()
-            {
-                var clone = new DimmingViewModel(ReadableName, FeatureIdExtension);
-                clone.Copy(this);
-                return clone;
-            }
-
-            public override bool EqualsViewModelFromDevice(FeatureViewModel other, bool compareEnable, bool compareConfiguration)
-            {
-                return EqualsWithParams(other, compareEnable, compareConfiguration);
-            }
-
-            public override void InitializeParameterDictionary()
-            {
-                Parameters = new Dictionary<string, Parameter>
-                {
-                    { "Level", new Parameter<int>("Level") { Max = 100, Value = 50, Unit = "%" } },
-                    { "MinLevel", new Parameter<int>("MinLevel") { Max = 100, Value = 10, Unit = "%" } },
-                };
-            }
+            return new DimmingViewModel(3, "Dimming {0}", 2) { HasEnabled = hasEnabled };
         }
 
         [Fact]
         public void ValidateAndCorrectClipsAndAppliesTheModelsRule()
         {
-            var model = new DimmingViewModel();
+            var model = Dimming();
             model.Level.Value = -5;
             model.MinLevel.Value = 130;
 
@@ -65,7 +30,7 @@ namespace FeatureGenerics.Tests
         [Fact]
         public void ValidateMarksButLeavesTheValue()
         {
-            var model = new DimmingViewModel();
+            var model = Dimming();
             model.Level.Value = 130;
 
             model.Validate();
@@ -79,8 +44,8 @@ namespace FeatureGenerics.Tests
         [Fact]
         public void EqualsSeesParametersAndEnabledUnlessToldNotTo()
         {
-            var model = new DimmingViewModel { HasEnabled = true };
-            var other = new DimmingViewModel { HasEnabled = true };
+            var model = Dimming(true);
+            var other = Dimming(true);
             Assert.True(model.Equals(other));
 
             other.Level.Value = 60;
@@ -93,7 +58,7 @@ namespace FeatureGenerics.Tests
             Assert.False(model.EqualsWithParams(other, true, false));
             Assert.False(model.Equals(other));
 
-            other.Level.Value = 50;
+            other.Level.Value = 100;
             Assert.False(model.Equals(other));
             other.FeatureEnabled = false;
             Assert.True(model.Equals(other));
@@ -102,22 +67,22 @@ namespace FeatureGenerics.Tests
         [Fact]
         public void SerializeGivesTheNameEnabledAndEachParameter()
         {
-            var model = new DimmingViewModel { HasEnabled = true };
+            var model = Dimming(true);
 
             var root = Assert.Single(model.Serialize());
 
             Assert.Equal("Dimming 2", root.ItemName);
             Assert.Equal(
-                new[] { "Enabled False ", "Level 50 %", "MinLevel 10 %" },
+                new[] { "Enabled False ", "Minimum level 1 %", "Light level 100 %", "Fade time 0 s", "Name Light " },
                 root.ItemValues.Select(item => $"{item.ItemName} {item.ItemValue} {item.ItemUnit}"));
-            Assert.Equal("Dimming", new DimmingViewModel("Dimming", null).Serialize()[0].ItemName);
-            Assert.Equal("Unnamed feature", Assert.Single(new DimmingViewModel(string.Empty).Serialize()).ItemName);
+            Assert.Equal("Dimming", new DimmingViewModel(3, "Dimming").Serialize()[0].ItemName);
+            Assert.Equal("Unnamed feature", Assert.Single(new DimmingViewModel(3, string.Empty).Serialize()).ItemName);
         }
 
         [Fact]
         public void ALimitChangeCorrectsTheModelAndAnnouncesTheParameter()
         {
-            var model = new DimmingViewModel();
+            var model = Dimming();
             var changed = new List<string>();
             model.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             model.SubscribeEvents();
@@ -131,7 +96,7 @@ namespace FeatureGenerics.Tests
         [Fact]
         public void EventsFollowSuspendAndResume()
         {
-            var model = new DimmingViewModel { HasEnabled = true };
+            var model = Dimming(true);
             var replaced = 0;
             var enabledChanged = 0;
             model.ViewModelReplaced += (sender, e) => replaced++;
