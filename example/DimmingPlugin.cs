@@ -10,7 +10,7 @@ using Utility;
 namespace Example
 {
     /// <summary>
-    ///     A small feature plug-in: a light's level, fade time and name, kept in one memory bank of the device.
+    ///     A small feature plug-in: a light's minimum level, level, fade time and name, kept in one memory bank of the device.
     /// </summary>
     public class DimmingPlugin : IFeaturePlugin
     {
