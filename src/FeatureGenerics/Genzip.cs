@@ -406,8 +406,8 @@ internal sealed class Inflater
 
 		internal void ReadRaw(byte[] target, int offset, int count)
 		{
-			int read = stream.Read(target, offset, count);
-			Position += read << 3;
+			stream.ReadExactly(target, offset, count);
+			Position += count << 3;
 		}
 	}
 

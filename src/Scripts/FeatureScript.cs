@@ -18,7 +18,7 @@ namespace FeatureGenerics.Scripts
         private readonly NestedQueue<FeatureStatusKey, Action> _actionQueue = new NestedQueue<FeatureStatusKey, Action>();
         private readonly CancellationToken _cancellationToken = new CancellationToken();
         private Action _currentAction;
-        private bool _readWriteResult;
+        private bool _readWriteResult = true;
         private readonly ICommunicationManager _commMan;
 
         private const byte LOCK_ADDR = 0x02;
@@ -319,9 +319,6 @@ namespace FeatureGenerics.Scripts
             {
                 _currentAction = null;
 
-                // Set result value for read or write.
-                _readWriteResult = true;
-
                 // Select next action if there is one.
                 if (!_actionQueue.IsEmpty)
                     _currentAction = _actionQueue.Peek();
@@ -371,6 +368,9 @@ namespace FeatureGenerics.Scripts
             }
             // Invoke the feature event
             Event_FeatureEvent(featureName, _readWriteResult, node, handler);
+
+            // Set result value for the next feature's read or write.
+            _readWriteResult = true;
         }
 
         /// <summary>

@@ -94,6 +94,9 @@ namespace FeatureGenerics.Tests
             this._script.Read("Dimming", this._node, 4, 15);
 
             Assert.Equal("Dimming received False", this.NextEvent());
+
+            this._script.Read("Fade", this._node, 15, 4);
+            Assert.Equal("Fade received False", this.NextEvent());
         }
 
         [Fact]
@@ -137,11 +140,13 @@ namespace FeatureGenerics.Tests
             var errors = new List<ResultEventArgs>();
             handler.ErrorMessage += (sender, e) => errors.Add(e);
             handler.Script = this._script;
+            handler.FeatureDataReceived += (sender, e) => this._events.Add("late subscriber");
 
             Assert.Equal(new List<ushort> { Bank }, handler.FeatureMemoryBanks);
             this._script.Read("Dimming", this._node, 0);
             Assert.Equal("Dimming received True", this.NextEvent());
             Assert.Equal("handler Dimming received True", this.NextEvent());
+            Assert.Equal("late subscriber", this.NextEvent());
 
             handler.InvokeErrorMessage("The device did not answer.");
             handler.InvokeErrorMessage("The device did not answer.", "Reading");

@@ -1,5 +1,6 @@
 namespace FeatureGenerics.Tests
 {
+    using System;
     using System.Collections;
     using System.IO;
     using System.IO.Compression;
@@ -48,6 +49,24 @@ namespace FeatureGenerics.Tests
             var block = new byte[] { 1 | (4 << 1), (byte)length, (byte)(length >> 8) }.Concat(data).ToArray();
 
             Assert.Equal(data, Inflate(block));
+            var output = new MemoryStream();
+            Inflater.Decompress(new TrickleStream(block), output);
+            Assert.Equal(data, output.ToArray());
+        }
+
+        /// <summary>
+        /// A stream whose reads give one byte at a time, as a network stream may.
+        /// </summary>
+        private class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] bytes)
+                : base(bytes)
+            {
+            }
+
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+
+            public override int Read(Span<byte> buffer) => base.Read(buffer.Slice(0, Math.Min(buffer.Length, 1)));
         }
 
         [Fact]

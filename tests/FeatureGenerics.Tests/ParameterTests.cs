@@ -47,6 +47,12 @@ namespace FeatureGenerics.Tests
             name.Clip();
             Assert.False(name.IsValid);
             Assert.Equal("Name is shorter than its minimum length of 3.", name.StatusMessage);
+
+            var unset = new Parameter<string>("Unset") { Max = "5" };
+            unset.Validate();
+            unset.Clip();
+            Assert.True(unset.IsValid);
+            Assert.Null(unset.Serialize().ItemValue);
         }
 
         [Fact]

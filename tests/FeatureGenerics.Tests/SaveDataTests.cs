@@ -64,6 +64,9 @@ namespace FeatureGenerics.Tests
         public void CopiesKeepTheData()
         {
             AssertSameFeature(new FeatureData(Feature()));
+            var withoutTable = new FeatureData("Fade", null, 1);
+            withoutTable.ItemData.Add("Fade", new FeatureItemData { ItemName = "Fade" });
+            Assert.Null(new FeatureData(withoutTable).ItemData["Fade"].FeatureData);
             Assert.Equal("Driver", new DeviceInfo(new DeviceInfo { DeviceName = "Driver" }).DeviceName);
             Assert.Equal("secret", new OemWriteProtection(new OemWriteProtection { Password = "secret" }).Password);
         }

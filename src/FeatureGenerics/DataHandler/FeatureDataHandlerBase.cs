@@ -55,15 +55,15 @@ namespace FeatureGenerics.DataHandler
             {
                 if (_script != null)
                 {
-                    _script.FeatureWritten               -= FeatureDataWritten;
-                    _script.FeatureReset                 -= FeatureDataReset;
-                    _script.FeatureReceived              -= FeatureDataReceived;
+                    _script.FeatureWritten               -= Script_FeatureWritten;
+                    _script.FeatureReset                 -= Script_FeatureReset;
+                    _script.FeatureReceived              -= Script_FeatureReceived;
                 }
                 _script = value;
 
-                _script.FeatureReceived              += FeatureDataReceived;
-                _script.FeatureWritten               += FeatureDataWritten;
-                _script.FeatureReset                 += FeatureDataReset;
+                _script.FeatureReceived              += Script_FeatureReceived;
+                _script.FeatureWritten               += Script_FeatureWritten;
+                _script.FeatureReset                 += Script_FeatureReset;
 
                 SetAdditionalScriptRequirements();
             }
@@ -150,6 +150,12 @@ namespace FeatureGenerics.DataHandler
         {
 
         }
+
+        private void Script_FeatureReceived(object sender, FeatureEventArgs e) => FeatureDataReceived?.Invoke(sender, e);
+
+        private void Script_FeatureWritten(object sender, FeatureEventArgs e) => FeatureDataWritten?.Invoke(sender, e);
+
+        private void Script_FeatureReset(object sender, FeatureEventArgs e) => FeatureDataReset?.Invoke(sender, e);
 
         #endregion
     }

@@ -233,7 +233,7 @@ namespace FeatureGenerics.ViewModel
 
         public override string ToString()
         {
-            return Value.ToString();
+            return Value?.ToString();
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace FeatureGenerics.ViewModel
 
         public override void Validate()
         {
-            if (Value.GetType() == typeof(bool))
+            if (IsOfType(Value, typeof(bool)))
             {
                 _status = ParameterStatus.Valid;
                 _message = string.Empty;
@@ -328,7 +328,7 @@ namespace FeatureGenerics.ViewModel
 
         public override SerializedFeatureItemData Serialize()
         {
-            return new SerializedFeatureItemData(ReadableName, Value.ToString(), Unit);
+            return new SerializedFeatureItemData(ReadableName, Value?.ToString(), Unit);
         }
 
         private static bool IsGreaterThan<TComparable>(TComparable value, TComparable other) where TComparable : IComparable
@@ -364,7 +364,7 @@ namespace FeatureGenerics.ViewModel
 
         private static bool IsOfType(T value, Type type)
         {
-            return value.GetType() == type;
+            return (IsNullValue(value) ? typeof(T) : value.GetType()) == type;
         }
 
         private static T ParseValue(string value)

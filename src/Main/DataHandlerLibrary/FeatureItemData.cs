@@ -15,7 +15,10 @@ namespace FeatureGenerics.DataHandler
         public FeatureItemData(FeatureItemData featureItemData)
         {
             this.ItemName = featureItemData.ItemName;
-            this.Data = new SerializableDataTable(featureItemData.Data);
+            if (featureItemData.FeatureData != null)
+            {
+                this.Data = new SerializableDataTable(featureItemData.Data);
+            }
         }
 
         public string ItemName { get; set; }
