@@ -11,10 +11,12 @@ namespace FeatureGenerics.Tests
 
     public class InflaterTests
     {
-        private static byte[] Inflate(byte[] compressed)
+        private static byte[] Inflate(byte[] compressed) => Inflate(new MemoryStream(compressed));
+
+        private static byte[] Inflate(Stream input)
         {
             var output = new MemoryStream();
-            Inflater.Decompress(new MemoryStream(compressed), output);
+            Inflater.Decompress(input, output);
             return output.ToArray();
         }
 
@@ -49,9 +51,7 @@ namespace FeatureGenerics.Tests
             var block = new byte[] { 1 | (4 << 1), (byte)length, (byte)(length >> 8) }.Concat(data).ToArray();
 
             Assert.Equal(data, Inflate(block));
-            var output = new MemoryStream();
-            Inflater.Decompress(new TrickleStream(block), output);
-            Assert.Equal(data, output.ToArray());
+            Assert.Equal(data, Inflate(new TrickleStream(block)));
         }
 
         /// <summary>
