@@ -22,9 +22,9 @@ namespace FeatureGenerics.Tests
 
         /// <summary>
         /// Deflates <paramref name="data" /> into one standard block of <paramref name="standardType" />
-        /// and rewrites its header to Genzip's: the final bit, then a 3-bit <paramref name="genzipType" />.
+        /// and rewrites its header to the Inflater's: the final bit, then a 3-bit <paramref name="variantType" />.
         /// </summary>
-        private static byte[] GenzipBlock(byte[] data, CompressionLevel level, int standardType, int genzipType)
+        private static byte[] VariantBlock(byte[] data, CompressionLevel level, int standardType, int variantType)
         {
             var deflated = new MemoryStream();
             using (var deflate = new DeflateStream(deflated, level))
@@ -36,7 +36,7 @@ namespace FeatureGenerics.Tests
             Assert.True(bits[0]);
             Assert.Equal(standardType, (bits[1] ? 1 : 0) | (bits[2] ? 2 : 0));
             bits.RemoveRange(1, 2);
-            bits.InsertRange(1, new[] { (genzipType & 1) > 0, (genzipType & 2) > 0, (genzipType & 4) > 0 });
+            bits.InsertRange(1, new[] { (variantType & 1) > 0, (variantType & 2) > 0, (variantType & 4) > 0 });
 
             var bytes = new byte[(bits.Count + 7) / 8];
             new BitArray(bits.ToArray()).CopyTo(bytes, 0);
@@ -74,7 +74,7 @@ namespace FeatureGenerics.Tests
         {
             var data = Encoding.ASCII.GetBytes("hello hello hello hello");
 
-            Assert.Equal(data, Inflate(GenzipBlock(data, CompressionLevel.Optimal, 1, 5)));
+            Assert.Equal(data, Inflate(VariantBlock(data, CompressionLevel.Optimal, 1, 5)));
         }
 
         [Fact]
@@ -82,7 +82,7 @@ namespace FeatureGenerics.Tests
         {
             var data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Range(0, 200).Select(i => "the quick brown fox " + (i % 7))));
 
-            Assert.Equal(data, Inflate(GenzipBlock(data, CompressionLevel.SmallestSize, 2, 3)));
+            Assert.Equal(data, Inflate(VariantBlock(data, CompressionLevel.SmallestSize, 2, 3)));
         }
     }
 }
