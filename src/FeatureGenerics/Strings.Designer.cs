@@ -47,49 +47,49 @@ namespace FeatureGenerics {
             }
         }
         
-        internal static string LocalizedText1 {
+        internal static string DataHandler_ErrorTitle {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(15907), resourceCulture);
             }
         }
         
-        internal static string LocalizedText2 {
+        internal static string ViewModel_Enabled {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(16222), resourceCulture);
             }
         }
         
-        internal static string LocalizedText3 {
+        internal static string Parameter_AboveMaximum {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(16079), resourceCulture);
             }
         }
         
-        internal static string LocalizedText4 {
+        internal static string Parameter_BelowMinimum {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(16107), resourceCulture);
             }
         }
         
-        internal static string LocalizedText5 {
+        internal static string Parameter_LongerThanMaximumLength {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(16007), resourceCulture);
             }
         }
         
-        internal static string LocalizedText6 {
+        internal static string Parameter_ShorterThanMinimumLength {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(16041), resourceCulture);
             }
         }
         
-        internal static string LocalizedText7 {
+        internal static string Parameter_MaximumBelowMinimum {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(14667), resourceCulture);
             }
         }
         
-        internal static string LocalizedText8 {
+        internal static string ViewModel_UnnamedFeature {
             get {
                 return ResourceManager.GetString(ResourceKeys.dd(14696), resourceCulture);
             }

@@ -23,10 +23,10 @@ namespace FeatureGenerics.Tests
         [Fact]
         public void TextsComeFromTheirOwnKeys()
         {
-            Assert.Equal("Enabled", Strings.LocalizedText2);
+            Assert.Equal("Enabled", Strings.ViewModel_Enabled);
             Assert.Equal("Enabled", FeatureGenericStrings.ViewModel_Enabled);
             Assert.Equal("%", FeatureGenericStrings.ViewModel_Percentage);
-            Assert.Equal("Error", Strings.LocalizedText1);
+            Assert.Equal("Error", Strings.DataHandler_ErrorTitle);
         }
     }
 }

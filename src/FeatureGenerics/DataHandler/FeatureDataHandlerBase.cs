@@ -116,7 +116,7 @@ namespace FeatureGenerics.DataHandler
                 if (!IsNullOrEmpty(title))
                     tempTitle = title;
                 else
-                    tempTitle = Strings.LocalizedText1;
+                    tempTitle = Strings.DataHandler_ErrorTitle;
 
                 ErrorMessage(
                     this,

@@ -113,13 +113,13 @@ namespace FeatureGenerics.ViewModel
         public virtual List<SerializedFeatureItemData> Serialize()
         {
             if (string.IsNullOrEmpty(ReadableName))
-                return new List<SerializedFeatureItemData>() { new SerializedFeatureItemData(Strings.LocalizedText8, "", "", null) };
+                return new List<SerializedFeatureItemData>() { new SerializedFeatureItemData(Strings.ViewModel_UnnamedFeature, "", "", null) };
 
             var data = new List<SerializedFeatureItemData>();
             var name = FeatureIdExtension.HasValue ? string.Format(ReadableName, FeatureIdExtension.Value) : ReadableName;
             var root = new SerializedFeatureItemData(name, "", "", null);
             if (HasEnabled)
-                root.ItemValues.Add(new SerializedFeatureItemData(Strings.LocalizedText2, FeatureEnabled.ToString(), "", null));
+                root.ItemValues.Add(new SerializedFeatureItemData(Strings.ViewModel_Enabled, FeatureEnabled.ToString(), "", null));
 
             foreach (var item in Parameters)
                 root.ItemValues.Add(item.Value.Serialize());

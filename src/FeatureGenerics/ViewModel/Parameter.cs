@@ -258,7 +258,7 @@ namespace FeatureGenerics.ViewModel
                 if (IsShorterThan(Value, Min))
                 {
                     _status = ParameterStatus.Invalid;
-                    _message = string.Format(Strings.LocalizedText6, Name, Min);
+                    _message = string.Format(Strings.Parameter_ShorterThanMinimumLength, Name, Min);
                 }
 
                 return;
@@ -285,14 +285,14 @@ namespace FeatureGenerics.ViewModel
                 if (IsLongerThan(Value, Max))
                 {
                     _status = ParameterStatus.Invalid;
-                    _message = string.Format(Strings.LocalizedText5, Name, Max);
+                    _message = string.Format(Strings.Parameter_LongerThanMaximumLength, Name, Max);
                     return;
                 }
 
                 if (IsShorterThan(Value, Min))
                 {
                     _status = ParameterStatus.Invalid;
-                    _message = string.Format(Strings.LocalizedText6, Name, Min);
+                    _message = string.Format(Strings.Parameter_ShorterThanMinimumLength, Name, Min);
                     return;
                 }
 
@@ -306,17 +306,17 @@ namespace FeatureGenerics.ViewModel
             if (IsLessThan(Max, Min))
             {
                 _status = ParameterStatus.Invalid;
-                _message = string.Format(Strings.LocalizedText7, Name, Max, Min);
+                _message = string.Format(Strings.Parameter_MaximumBelowMinimum, Name, Max, Min);
             }
             else if (IsLessThan(Value, Min))
             {
                 _status = ParameterStatus.Invalid;
-                _message = string.Format(Strings.LocalizedText4, Name, Min);
+                _message = string.Format(Strings.Parameter_BelowMinimum, Name, Min);
             }
             else if (IsGreaterThan(Value, Max))
             {
                 _status = ParameterStatus.Invalid;
-                _message = string.Format(Strings.LocalizedText3, Name, Max);
+                _message = string.Format(Strings.Parameter_AboveMaximum, Name, Max);
             }
 
             if (_status != ParameterStatus.Invalid)
