@@ -26,7 +26,7 @@ namespace FeatureGenerics {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(ResourceKeys.dd(15643), typeof(FeatureGenericStrings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(ResourceKeys.GetName(15643), typeof(FeatureGenericStrings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -49,181 +49,181 @@ namespace FeatureGenerics {
         
         public static string DataHandler_Error_CommunicationFailure {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15809), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15809), resourceCulture);
             }
         }
         
         public static string DataHandler_Error_FeatureDataIsInvalid {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15846), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15846), resourceCulture);
             }
         }
         
         public static string DataHandler_Error_LoadedDataIsNotValid {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15759), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15759), resourceCulture);
             }
         }
         
         public static string DataHandler_Error_UnsupportedDataVersion {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15796), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15796), resourceCulture);
             }
         }
         
         public static string DataHandler_Error_WhileLoadingFeatureValues {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15455), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15455), resourceCulture);
             }
         }
         
         public static string DataHandler_Ok {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15371), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15371), resourceCulture);
             }
         }
         
         public static string Script_FeatureValueNotWithinRange {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15384), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15384), resourceCulture);
             }
         }
         
         public static string Validator_IncorrectModelProvided {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15418), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15418), resourceCulture);
             }
         }
         
         public static string Validator_InvalidInputCharacter {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15581), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15581), resourceCulture);
             }
         }
         
         public static string Validator_ViewModelIsNull {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15613), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15613), resourceCulture);
             }
         }
         
         public static string Validator_ViewModelTypeIncorrect {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15511), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15511), resourceCulture);
             }
         }
         
         public static string ViewModel_Degrees {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15542), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15542), resourceCulture);
             }
         }
         
         public static string ViewModel_Degrees_sec {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16200), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16200), resourceCulture);
             }
         }
         
         public static string ViewModel_Enabled {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16222), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16222), resourceCulture);
             }
         }
         
         public static string ViewModel_HalfMinutes {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16240), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16240), resourceCulture);
             }
         }
         
         public static string ViewModel_Hertz {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16134), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16134), resourceCulture);
             }
         }
         
         public static string ViewModel_Hours {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16150), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16150), resourceCulture);
             }
         }
         
         public static string ViewModel_Kelvin {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16166), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16166), resourceCulture);
             }
         }
         
         public static string ViewModel_Lumens {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16185), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16185), resourceCulture);
             }
         }
         
         public static string ViewModel_Lux {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16328), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16328), resourceCulture);
             }
         }
         
         public static string ViewModel_MilliAmpere {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16342), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16342), resourceCulture);
             }
         }
         
         public static string ViewModel_MilliSeconds {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16364), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16364), resourceCulture);
             }
         }
         
         public static string ViewModel_Minutes {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16261), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16261), resourceCulture);
             }
         }
         
         public static string ViewModel_Ohm {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16279), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16279), resourceCulture);
             }
         }
         
         public static string ViewModel_Percentage {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16293), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16293), resourceCulture);
             }
         }
         
         public static string ViewModel_Seconds {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16312), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16312), resourceCulture);
             }
         }
         
         public static string ViewModel_Steps {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15946), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15946), resourceCulture);
             }
         }
         
         public static string ViewModel_Volts {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15962), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15962), resourceCulture);
             }
         }
         
         public static string ViewModel_Watts {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15978), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15978), resourceCulture);
             }
         }
         
         public static string ViewModel_YYWW {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15994), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15994), resourceCulture);
             }
         }
     }

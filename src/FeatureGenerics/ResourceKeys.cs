@@ -48,7 +48,7 @@ internal static class ResourceKeys
 		{ 15994, "ViewModel_YYWW" },
 	};
 
-	public static string dd(int number)
+	public static string GetName(int number)
 	{
 		return names[number];
 	}

@@ -26,7 +26,7 @@ namespace FeatureGenerics {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if ((resourceMan == null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(ResourceKeys.dd(15883), typeof(Strings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(ResourceKeys.GetName(15883), typeof(Strings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -49,49 +49,49 @@ namespace FeatureGenerics {
         
         internal static string DataHandler_ErrorTitle {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(15907), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(15907), resourceCulture);
             }
         }
         
         internal static string ViewModel_Enabled {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16222), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16222), resourceCulture);
             }
         }
         
         internal static string Parameter_AboveMaximum {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16079), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16079), resourceCulture);
             }
         }
         
         internal static string Parameter_BelowMinimum {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16107), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16107), resourceCulture);
             }
         }
         
         internal static string Parameter_LongerThanMaximumLength {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16007), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16007), resourceCulture);
             }
         }
         
         internal static string Parameter_ShorterThanMinimumLength {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(16041), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(16041), resourceCulture);
             }
         }
         
         internal static string Parameter_MaximumBelowMinimum {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(14667), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(14667), resourceCulture);
             }
         }
         
         internal static string ViewModel_UnnamedFeature {
             get {
-                return ResourceManager.GetString(ResourceKeys.dd(14696), resourceCulture);
+                return ResourceManager.GetString(ResourceKeys.GetName(14696), resourceCulture);
             }
         }
     }
