@@ -231,7 +231,7 @@ internal sealed class Inflater
 		{
 			byte[] buffer = new byte[1024];
 			int read;
-			while (count > 0 && (read = Read(buffer, 0, Math.Min(1024, count))) > 0)
+			while (count > 0 && (read = Read(buffer, 0, Math.Min(buffer.Length, count))) > 0)
 			{
 				count -= read;
 			}
@@ -241,7 +241,7 @@ internal sealed class Inflater
 		public void Drain()
 		{
 			byte[] buffer = new byte[1024];
-			while (Read(buffer, 0, 1024) > 0)
+			while (Read(buffer, 0, buffer.Length) > 0)
 			{
 			}
 		}
@@ -286,7 +286,7 @@ internal sealed class Inflater
 			int distanceCount = reader.ReadBits(5) + 1;
 			int codeLengthCount = reader.ReadBits(4) + 4;
 			int[] order = DeflateTables.CodeLengthOrder;
-			int[] codeLengths = new int[19];
+			int[] codeLengths = new int[order.Length];
 
 			for (int i = 0; i < codeLengthCount; i++)
 			{

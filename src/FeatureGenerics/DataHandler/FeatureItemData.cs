@@ -75,9 +75,9 @@ namespace FeatureGenerics.DataHandler
                 newTable.Columns.Add(column);
             }
 
-            foreach (var rows in dataTable.Rows)
+            foreach (var row in dataTable.Rows)
             {
-                newTable.Rows.Add(rows.Values);
+                newTable.Rows.Add(row.Values);
             }
 
             return newTable;

@@ -273,8 +273,7 @@ namespace FeatureGenerics.Scripts
 
         private DataCollector.DataChangedHandler Event_ResponseReceivedHandler()
         {
-            DataCollector.DataChangedHandler handler = Event_ResponseReceived;
-            return handler;
+            return Event_ResponseReceived;
         }
 
         private void Event_ResponseReceived(CommunicationMessage message)

@@ -29,7 +29,7 @@ namespace FeatureGenerics.ViewModel
     {
     }
 
-    public ParameterList(System.Collections.Generic.IEnumerable<T> list)
+    public ParameterList(IEnumerable<T> list)
       : base()
     {
       foreach (var parameter in list)
